@@ -5,7 +5,7 @@ using LyncAddin;
 using LyncAddin.LyncNativeInterfaces;
 using Microsoft.Lync.Model;
 using System.Collections.Generic;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Galdevia.UCA.Logger;
 using System.Diagnostics;
 

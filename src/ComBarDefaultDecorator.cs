@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Shapes;
 using Framework;
 using LyncAddin;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Galdevia.UCA.Logger;
 
 namespace Lync2010Addin

@@ -5,8 +5,8 @@ using System.Windows.Media;
 using System.Windows.Interop;
 using LyncAddin;
 using Framework;
-using Avaya.UCA.Logger;
-using Microsoft.Practices.ServiceLocation;
+using Galdevia.UCA.Logger;
+using CommonServiceLocator;
 
 namespace Lync2010Addin
 {
@@ -132,9 +132,9 @@ namespace Lync2010Addin
 
             if (myBootStrapper.ConfigurationDataManager.IsBrandingEnabled() == true)
             {
-                Canvas.SetRight(avayaLogo, 28);
-                Canvas.SetBottom(avayaLogo, 14);
-                myOptionSettingsPane.Children.Add(avayaLogo);
+                Canvas.SetRight(galdeviaLogo, 28);
+                Canvas.SetBottom(galdeviaLogo, 14);
+                myOptionSettingsPane.Children.Add(galdeviaLogo);
             }
         }
 

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
 using Microsoft.Lync.Model.Conversation;
-using Microsoft.Lync.Controls;
 using Microsoft.Lync.Model;
 using LyncAddin;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using LyncAddin;
 using Microsoft.Lync.Model;
-using Avaya.UCA.PresenceNotificationService.Contract.Interfaces;
+using Galdevia.UCA.PresenceNotificationService.Contract.Interfaces;
 
 namespace Lync2010Addin
 {

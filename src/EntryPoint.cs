@@ -4,9 +4,11 @@ using Lync2010Addin;
 using LyncAddin;
 using Framework;
 
-using Microsoft.Practices.Unity;
-using Microsoft.Practices.ServiceLocation;
-using Avaya.UCA.Logger;
+using Unity;
+using Unity.Lifetime;
+using Unity.Injection;
+using CommonServiceLocator;
+using Galdevia.UCA.Logger;
 
 using Microsoft.Lync.Model;
 using Microsoft.Lync.Model.Extensibility;

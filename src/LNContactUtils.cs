@@ -2,7 +2,7 @@ using System;
 using Microsoft.Lync.Model;
 using LyncAddin;
 using Galdevia.UCA.Logger;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Diagnostics;
 using LyncAddin.LyncNativeInterfaces;
 using System.Collections.Generic;

@@ -9,9 +9,9 @@ using LyncAddin.LyncNativeInterfaces;
 
 using Framework;
 
-using Microsoft.Practices.Unity;
-using Microsoft.Practices.ServiceLocation;
-using Avaya.UCA.Logger;
+using Unity;
+using CommonServiceLocator;
+using Galdevia.UCA.Logger;
 
 using System.Windows;
 using System.Windows.Threading;

@@ -2,8 +2,8 @@ using System;
 using Microsoft.Lync.Model;
 using Microsoft.Lync.Model.Conversation;
 using LyncAddin;
-using Microsoft.Practices.ServiceLocation;
-using Avaya.UCA.Logger;
+using CommonServiceLocator;
+using Galdevia.UCA.Logger;
 using LyncAddin.LyncNativeInterfaces;
 
 namespace Lync2010Addin

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using Galdevia.UCA.Logger;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Lync.Model;
 using Microsoft.Lync.Model.Group;
 using Microsoft.Lync.Model.Extensibility;
@@ -10,7 +10,9 @@ using System.Diagnostics;
 using Framework;
 using LyncAddin.LyncNativeInterfaces;
 using LyncAddin;
-using LyncAddin.NativeAPI;
+using static LyncAddin.NativeAPI;
+using ContactEndpointType = Microsoft.Lync.Model.ContactEndpointType;
+using ContactInformationType = Microsoft.Lync.Model.ContactInformationType;
 
 namespace Lync2010Addin
 {

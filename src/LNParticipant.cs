@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Lync.Model;
-using Microsoft.Practices.ServiceLocation;
-using Avaya.UCA.Logger;
+using CommonServiceLocator;
+using Galdevia.UCA.Logger;
 using Microsoft.Lync.Model.Conversation;
 using LyncAddin;
 using LyncAddin.LyncNativeInterfaces;

@@ -1,10 +1,10 @@
 using System;
 using System.Resources;
 using LyncAddin;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Galdevia.UCA.Logger;
 using Framework;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Diagnostics;
 using System.Windows;
 using Galdevia.UCA.PresenceNotificationService.Contract;
