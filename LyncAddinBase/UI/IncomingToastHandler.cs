@@ -10,7 +10,6 @@ namespace LyncAddin
     /// </summary>
     public abstract class IncomingToastHandler
     {
-        private readonly IBootstrapper myBootStrapper;
         protected ConfigurationDataManager myConfigurationDataManager;
         protected ImageStore myImageStore;
         protected LanguageManager myLanguageManager;
@@ -19,8 +18,11 @@ namespace LyncAddin
 
         protected IncomingToastHandler(IBootstrapper bootstrapper)
         {
-            myBootStrapper = bootstrapper;
-            ReadManagers();
+            myConfigurationDataManager = bootstrapper.ConfigurationDataManager;
+            myImageStore = bootstrapper.ImageStore;
+            myPreferredDeviceManager = bootstrapper.PreferredDeviceManager;
+            myConversationManager = bootstrapper.ConversationManager;
+            myLanguageManager = ((LyncBootstrapper)bootstrapper).LanguageManager;
         }
 
         /// <summary>Sets the toast's template, texts and images for the caller.</summary>
@@ -31,16 +33,10 @@ namespace LyncAddin
 
         /// <summary>
         /// Shows a toast for the conversation's first participant at the bottom right of the
-        /// work area; shows nothing for a conversation without participants.
+        /// work area.
         /// </summary>
         public void ShowToast(IConversation conversation)
         {
-            if (conversation == null || conversation.Participants == null || conversation.Participants.Count == 0)
-            {
-                return;
-            }
-            // Read again here, since a manager may have been replaced after construction.
-            ReadManagers();
             IContact contact = conversation.Participants.Values.First();
 
             LyncIncomingToast toast = new LyncIncomingToast();
@@ -51,16 +47,6 @@ namespace LyncAddin
             toast.Left = SystemParameters.WorkArea.Right - toast.Width;
             toast.Top = SystemParameters.WorkArea.Bottom - toast.Height;
             toast.Show();
-        }
-
-        private void ReadManagers()
-        {
-            myConfigurationDataManager = myBootStrapper.ConfigurationDataManager;
-            myImageStore = myBootStrapper.ImageStore;
-            myPreferredDeviceManager = myBootStrapper.PreferredDeviceManager;
-            myConversationManager = myBootStrapper.ConversationManager;
-            LyncBootstrapper lyncBootstrapper = myBootStrapper as LyncBootstrapper;
-            myLanguageManager = lyncBootstrapper == null ? null : lyncBootstrapper.LanguageManager;
         }
     }
 }

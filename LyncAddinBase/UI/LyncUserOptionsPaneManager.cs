@@ -1,4 +1,3 @@
-using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows;
 
@@ -12,6 +11,7 @@ namespace LyncAddin
     public class LyncUserOptionsPaneManager
     {
         private readonly Framework.IBootstrapper myBootStrapper;
+        private bool myShown;
         private bool myBarStarted;
 
         public LyncUserOptionsPaneManager(Framework.IBootstrapper bootstrapper)
@@ -21,20 +21,12 @@ namespace LyncAddin
 
         /// <summary>
         /// Makes a LyncUserOptionsPane the main window (creating it if needed) and shows it; the
-        /// bar and contact button start once it has loaded. False when there is no WPF application
-        /// (or no WPF at all, as under Mono).
+        /// bar and contact button start once it has loaded. False when there is no WPF application.
         /// </summary>
         public bool Show()
         {
-            try
-            {
-                return ShowPane();
-            }
-            catch (FileNotFoundException)
-            {
-                // WPF's assemblies are absent.
-                return false;
-            }
+            myShown = ShowPane();
+            return myShown;
         }
 
         /// <summary>
@@ -43,13 +35,10 @@ namespace LyncAddin
         /// </summary>
         public void Hide()
         {
-            try
+            if (myShown)
             {
+                myShown = false;
                 HidePane();
-            }
-            catch (FileNotFoundException)
-            {
-                // WPF's assemblies are absent, so nothing was shown.
             }
         }
 

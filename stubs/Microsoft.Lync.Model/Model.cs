@@ -250,6 +250,16 @@ namespace Microsoft.Lync.Model
                     return contact;
                 }
             }
+            // A phone number resolves to the contact that has it as an endpoint.
+            foreach (Contact contact in new[] { self }.Concat(KnownContacts()))
+            {
+                object endpoints;
+                if (contact.GetContactInformation(new[] { ContactInformationType.ContactEndpoints }).TryGetValue(ContactInformationType.ContactEndpoints, out endpoints)
+                    && ((IEnumerable<object>)endpoints).Cast<ContactEndpoint>().Any(e => string.Equals(e.Uri, uri, StringComparison.OrdinalIgnoreCase)))
+                {
+                    return contact;
+                }
+            }
             throw new ItemNotFoundException("No contact with uri " + uri + ".");
         }
 
