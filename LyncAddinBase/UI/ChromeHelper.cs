@@ -40,19 +40,13 @@ namespace LyncAddin
         private Border myOutterBorder;
         private Border myInnerBorder;
         private Rectangle myRectangle;
+        private bool isGlassEnabled;
 
         public ChromeHelper(IntPtr clientHwnd, Window win, ConfigurationDataManager config)
         {
-            ClientHwnd = clientHwnd;
             myWindow = win;
             myConfig = config;
         }
-
-        /// <summary>The Lync client's main window handle.</summary>
-        public IntPtr ClientHwnd { get; private set; }
-
-        /// <summary>True when DWM composition (glass) was found on at the last UpdateIsGlassEnabled.</summary>
-        public bool IsGlassEnabled { get; private set; }
 
         /// <summary>
         /// Keeps the pane's borders and rectangle (the pane and its grid row keep the sizes the
@@ -87,7 +81,7 @@ namespace LyncAddin
             catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
             {
             }
-            IsGlassEnabled = enabled;
+            isGlassEnabled = enabled;
         }
 
         /// <summary>
@@ -95,7 +89,7 @@ namespace LyncAddin
         /// </summary>
         public void UpdateBlurWindow()
         {
-            if (!IsGlassEnabled || myWindow == null)
+            if (!isGlassEnabled || myWindow == null)
             {
                 return;
             }
