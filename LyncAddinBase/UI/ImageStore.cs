@@ -6,7 +6,7 @@ using System.Windows.Media.Imaging;
 namespace LyncAddin
 {
     /// <summary>
-    /// The add-in's images, each loaded on demand from this assembly's UI/Images resources. It
+    /// The add-in's images, each loaded on demand from the icon assembly's UI/Images resources. It
     /// holds no WPF object, so the bootstrapper can keep it without loading WPF.
     /// </summary>
     public class ImageStore
@@ -52,19 +52,19 @@ namespace LyncAddin
         }
 
         /// <summary>
-        /// Loads UI/Images/&lt;name&gt;.png from this assembly's resources.
+        /// Loads UI/Images/&lt;name&gt;.png from the resources of the registry helper's icon assembly.
         /// </summary>
-        protected static ImageSource LoadImage(string name)
+        protected ImageSource LoadImage(string name)
         {
             // Touching the pack scheme registers it when no WPF Application has done so yet.
             string scheme = System.IO.Packaging.PackUriHelper.UriSchemePack;
-            Uri uri = new Uri(string.Format("{0}://application:,,,/{1};component/UI/Images/{2}.png", scheme, typeof(ImageStore).Assembly.GetName().Name, name));
+            Uri uri = new Uri(string.Format("{0}://application:,,,/{1};component/UI/Images/{2}.png", scheme, myBootStrapper.ConfigurationDataManager.RegistryHelper.IconAssembly(), name));
             BitmapImage image = new BitmapImage(uri);
             image.Freeze();
             return image;
         }
 
-        private static Image CreateImage(string name)
+        private Image CreateImage(string name)
         {
             Image image = new Image();
             image.Source = LoadImage(name);
