@@ -65,15 +65,11 @@ namespace LyncAddin
         }
 
         /// <summary>
-        /// The configured telephony provider type, null when none is configured.
+        /// The configured telephony provider type; a type with an empty name when none is configured.
         /// </summary>
         public ProviderType ActiveProviderType
         {
-            get
-            {
-                string name = Setting("ActiveProviderType");
-                return name.Length > 0 ? ProviderType.GetProviderType(name) : null;
-            }
+            get { return ProviderType.GetProviderType(Setting("ActiveProviderType")); }
         }
 
         public string TelecommuterNameNumberString

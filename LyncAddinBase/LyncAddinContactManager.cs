@@ -55,8 +55,8 @@ namespace LyncAddin
         }
 
         /// <summary>
-        /// The contact with that address, made from the client's contact and kept; null when the
-        /// client knows no such contact.
+        /// The contact with that address, made from the client's contact and kept; for a number the
+        /// client doesn't know, the contact built from the number; else null.
         /// </summary>
         public IContact GetContact(AddinURI uri)
         {
@@ -68,7 +68,7 @@ namespace LyncAddin
             ILContact nativeContact = NativeAPI.GetNativeClient.GetContactByUri(uri.Uri);
             if (nativeContact == null)
             {
-                return null;
+                return uri.IsTel ? BuildContactFromTel((Tel)uri) : null;
             }
             contact = new LyncAddinContact(GetName(nativeContact), AddinURI.Create(nativeContact.Uri));
             contacts[uri] = contact;
@@ -114,12 +114,8 @@ namespace LyncAddin
         private static void RefreshPhones(LyncAddinContact contact, ILContact nativeContact)
         {
             contact.Phones.Clear();
-            IEnumerable endpoints;
-            try
-            {
-                endpoints = (IEnumerable)nativeContact.GetContactInformation(NativeAPI.ContactInformationType.ContactEndpoints);
-            }
-            catch (Exception e) when (NativeAPI.CheckException.IsItemNotFound(e))
+            IEnumerable endpoints = (IEnumerable)nativeContact.GetContactInformation(NativeAPI.ContactInformationType.ContactEndpoints);
+            if (endpoints == null)
             {
                 return;
             }
@@ -147,14 +143,7 @@ namespace LyncAddin
 
         private static string GetName(ILContact nativeContact)
         {
-            try
-            {
-                return (string)nativeContact.GetContactInformation(NativeAPI.ContactInformationType.DisplayName);
-            }
-            catch (Exception e) when (NativeAPI.CheckException.IsItemNotFound(e))
-            {
-                return nativeContact.Uri;
-            }
+            return (string)nativeContact.GetContactInformation(NativeAPI.ContactInformationType.DisplayName) ?? nativeContact.Uri;
         }
     }
 }

@@ -81,7 +81,7 @@ namespace LyncAddin
             get
             {
                 ProviderType type = myBootstrapper.ConfigurationDataManager.ActiveProviderType;
-                if (type == null)
+                if (type.Name.Length == 0)
                 {
                     return null;
                 }

@@ -37,13 +37,13 @@ namespace Lync2010Addin
 
         /// <summary>
         /// Takes a ContactInformationType value, boxed or as its number; the contact's endpoints
-        /// come back wrapped as LNContactEndPoint.
+        /// come back wrapped as LNContactEndPoint; information that isn't set is null.
         /// </summary>
         public Object GetContactInformation(Object informationType)
         {
             ContactInformationType type = (ContactInformationType)informationType;
             Object information = this.NativeContact.GetContactInformation(type);
-            if (type == ContactInformationType.ContactEndpoints)
+            if (type == ContactInformationType.ContactEndpoints && information != null)
             {
                 return ((IEnumerable<Object>)information).Select(endpoint => (ILContactEndpoint)new LNContactEndPoint((ContactEndpoint)endpoint)).ToList();
             }

@@ -102,13 +102,11 @@ namespace LyncAddin
 
         private void StartPane(LyncUserOptionsPane pane)
         {
-            ConfigurationDataManager config = myBootStrapper.ConfigurationDataManager;
-            string mode = config.ActiveProviderType == null ? string.Empty : config.ActiveProviderType.Name;
             ComBarDecorator decorator = Bootstrapper.CommunicatorBarDecorator;
             myBarStarted = true;
             decorator.InitBar(pane);
             decorator.StartBar();
-            decorator.UpdateOptionPane(mode);
+            decorator.UpdateOptionPane(myBootStrapper.ConfigurationDataManager.ActiveProviderType.Name);
             Bootstrapper.ContactButtonHandler.Init(pane, pane.ContactCallButton);
 
             // The bar follows the window only once it is started; Hide stops this again.

@@ -157,13 +157,13 @@ namespace Microsoft.Lync.Model
 
         public string Uri { get; }
 
+        /// <summary>
+        /// The information of that type; null when it isn't set.
+        /// </summary>
         public object GetContactInformation(ContactInformationType type)
         {
             object value;
-            if (!information.TryGetValue(type, out value))
-            {
-                throw new ItemNotFoundException(type + " is not set for " + Uri + ".");
-            }
+            information.TryGetValue(type, out value);
             return value;
         }
 

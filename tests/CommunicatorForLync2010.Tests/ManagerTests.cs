@@ -128,6 +128,20 @@ namespace CommunicatorForLync2010.Tests
         }
 
         [Fact]
+        public void AnUnknownNumberTakesPartAsItsNumber()
+        {
+            client.ContactManager.AddDirectoryContact(TestSetup.NewContact("sip:bob@example.org", "Bob Jones"));
+            Conversation conversation = client.ConversationManager.AddConversation();
+            conversation.AddParticipant(client.ContactManager.GetContactByUri("sip:bob@example.org"));
+            conversation.AddParticipant(new Contact("tel:+4940999"));
+
+            conversationManager.ConversationAdded(new LNConversation(conversation));
+
+            ContactDictionary participants = conversationManager.Conversations.Single().Participants;
+            Assert.Equal("sip:bob@example.org=Bob Jones, tel:+4940999=+4940999", String.Join(", ", participants.Select(p => p.Key + "=" + p.Value.Name)));
+        }
+
+        [Fact]
         public void SigningOutDisablesAndSigningBackInRestartsOnANewBootstrapper()
         {
             LyncClientManager clientManager = new LyncClientManager(bootstrapper);

@@ -151,6 +151,14 @@ namespace CommunicatorForLync2010.Tests
             Assert.Null(native.NativeContactSearch("+4930100", "DisplayName"));
             client.ContactManager.SetSearchProviderStatus(SearchProviders.GlobalAddressList, SearchProviderStatusType.SyncSucceeded);
             Assert.Same(reception, native.NativeContactSearch("+4930100", "DisplayName").NativeObject);
+
+            // A result without a work phone is skipped, not an error.
+            client.ContactManager.AddDirectoryContact(TestSetup.NewContact("sip:carl@example.com", "Carl +4930777"));
+            Assert.Null(native.NativeContactSearch("+4930777", "DisplayName"));
+            Contact carl = TestSetup.NewContact("sip:carl2@example.com", "Carl +4930777");
+            carl.SetContactInformation(ContactInformationType.WorkPhone, "+4930777");
+            client.ContactManager.AddDirectoryContact(carl);
+            Assert.Same(carl, native.NativeContactSearch("+4930777", "DisplayName").NativeObject);
         }
 
         [Fact]

@@ -123,7 +123,11 @@ namespace CommunicatorForLync2010.Tests
             Assert.Equal(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings.xml")), File.ReadAllText(userSettings));
             Assert.True(configuration.IsGaldeviaDefaultThemeEnabled);
             Assert.True(configuration.IsBrandingEnabled());
-            Assert.Null(configuration.ActiveProviderType);
+            // No provider configured: the toast reads a provider type that is not "telecommuter",
+            // and there is no provider to tell of a suspend.
+            Assert.False(configuration.ActiveProviderType.Equals(ProviderType.GetProviderType("telecommuter")));
+            TestSetup.Place(bootstrapper, "configurationDataManager", configuration);
+            Assert.Null(new PreferredDeviceManager(bootstrapper).ActiveProvider);
             Assert.Equal(TraceEventType.Verbose, configuration.LogLevel);
         }
 
