@@ -9,8 +9,9 @@ using Galdevia.UCA.PresenceNotificationService.Contract;
 namespace LyncAddin
 {
     /// <summary>
-    /// Follows the client's life cycle: a sign-out disables the add-in, and the add-in starts
-    /// again on a new bootstrapper once the client signs back in.
+    /// Follows the client's life cycle: the add-in wakes up once the client runs with the user
+    /// signed in, a sign-out disables it, and it starts again on a new bootstrapper once the
+    /// client signs back in.
     /// </summary>
     public class LyncClientManager : Manager
     {
@@ -37,29 +38,61 @@ namespace LyncAddin
         }
 
         /// <summary>
+        /// Initializes the bootstrapper for a signed-in user when the client runs with the user
+        /// signed in; else initializes it without one and does so again once that holds.
+        /// </summary>
+        public static void InitializeWhenSignedIn(LyncBootstrapper bootstrapper)
+        {
+            if (ClientIsSignedIn())
+            {
+                bootstrapper.Initialize(true);
+                return;
+            }
+            bootstrapper.Initialize(false);
+            WaitThenRun(ClientIsSignedIn, () =>
+            {
+                Logger.Write(TraceEventType.Information, LOGTAG + "Client signed in; initializing the add-in.");
+                bootstrapper.Initialize(true);
+            });
+        }
+
+        /// <summary>
         /// Disables the add-in, then waits for the client to sign back in and starts the add-in
-        /// on a new bootstrapper, on the thread that handled the sign-out where it has a
-        /// synchronization context.
+        /// on a new bootstrapper.
         /// </summary>
         public void HandleClientSignedOutEvent()
         {
             Logger.Write(TraceEventType.Information, LOGTAG + "Client signed out; disabling the add-in.");
             LyncBootstrapper bootstrapper = (LyncBootstrapper)myBootstrapper;
             bootstrapper.Disable();
+            WaitThenRun(() => NativeAPI.GetNativeClient.IsClientSignBack, () => Restart(bootstrapper));
+        }
+
+        private static bool ClientIsSignedIn()
+        {
+            return NativeAPI.GetNativeClient.ClientIsRunning && NativeAPI.GetNativeClient.ClientIsSignedIn;
+        }
+
+        /// <summary>
+        /// Polls until ready holds, then runs the action on the calling thread where it has a
+        /// synchronization context (the UI thread), else on the timer's.
+        /// </summary>
+        private static void WaitThenRun(Func<bool> ready, Action action)
+        {
             SynchronizationContext context = SynchronizationContext.Current;
             WindowsTimersUtil.Instance.Start(SignBackPollPeriod, () =>
             {
-                if (!NativeAPI.GetNativeClient.IsClientSignBack)
+                if (!ready())
                 {
                     return false;
                 }
                 if (context != null)
                 {
-                    context.Post(state => Restart(bootstrapper), null);
+                    context.Post(state => action(), null);
                 }
                 else
                 {
-                    Restart(bootstrapper);
+                    action();
                 }
                 return true;
             });
@@ -71,7 +104,7 @@ namespace LyncAddin
             try
             {
                 LyncBootstrapper bootstrapper = oldBootstrapper.getNewInstance();
-                bootstrapper.Initialize(NativeAPI.GetNativeClient.ClientIsSignedIn);
+                InitializeWhenSignedIn(bootstrapper);
                 bootstrapper.EnableMe(false);
             }
             catch (Exception e)

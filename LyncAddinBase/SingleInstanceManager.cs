@@ -61,7 +61,8 @@ namespace LyncAddin
         }
 
         /// <summary>
-        /// Runs the WPF application, whose start initializes and enables the bootstrapper.
+        /// Runs the WPF application, whose start initializes the bootstrapper (again once the user
+        /// signs in, if the client isn't running with the user signed in yet) and enables it.
         /// </summary>
         private static void RunApplication()
         {
@@ -70,7 +71,7 @@ namespace LyncAddin
             application.Startup += delegate
             {
                 LyncBootstrapper bootstrapper = (LyncBootstrapper)ServiceLocator.Current.GetInstance<IBootstrapper>();
-                bootstrapper.Initialize(NativeAPI.GetNativeClient.ClientIsRunning && NativeAPI.GetNativeClient.ClientIsSignedIn);
+                LyncClientManager.InitializeWhenSignedIn(bootstrapper);
                 bootstrapper.EnableMe(false);
             };
             application.Run();

@@ -166,6 +166,36 @@ namespace CommunicatorForLync2010.Tests
         }
 
         [Fact]
+        public void StartedBeforeTheClientTheAddinInitializesOnceTheUserSignsIn()
+        {
+            LyncClient.SetClient(null);
+            TestSetup.Place(bootstrapper, "clientManager", new LyncClientManager(bootstrapper));
+            TestSetup.Place(bootstrapper, "presenceNotificationService", new Galdevia.UCA.PresenceNotificationService.Server.UcaPresenceNotificationService(bootstrapper));
+            LyncClientManager.InitializeWhenSignedIn(bootstrapper);
+
+            LyncClient later = new LyncClient(TestSetup.SelfUri);
+            PresenceTests.SetPresence(later.Self.Contact, ContactAvailability.Free, 255);
+            Contact bob = TestSetup.NewContact("sip:bob@example.com", "Bob");
+            later.ContactManager.AddGroup("Team").Add(bob);
+            later.ChangeState(ClientState.SigningIn, 0);
+            LyncClient.SetClient(later);
+            LyncAddinContact kept = (LyncAddinContact)contactManager.GetContact(AddinURI.Create(bob.Uri));
+            List<object> phones = new List<object> { new ContactEndpoint(ContactEndpointType.WorkPhone, "tel:+4930123") };
+            Thread.Sleep(700);
+            bob.SetContactInformation(ContactInformationType.ContactEndpoints, phones);
+            Assert.Empty(kept.Phones);
+
+            later.ChangeState(ClientState.SignedIn, 0);
+            DateTime deadline = DateTime.Now.AddSeconds(5);
+            while (kept.Phones.Count == 0 && DateTime.Now < deadline)
+            {
+                Thread.Sleep(100);
+                bob.SetContactInformation(ContactInformationType.ContactEndpoints, phones);
+            }
+            Assert.Equal("+4930123", kept.Phones[PhoneNumberType.Work].DiallableNumber);
+        }
+
+        [Fact]
         public void RecoveringFromSuspendOnlyTellsTheActiveProvider()
         {
             string settings = Path.Combine(Utilities.GetUserConfigDirectoryPath(), ConfigurationDataManager.SettingsFileName);

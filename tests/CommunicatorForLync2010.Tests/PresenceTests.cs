@@ -17,7 +17,7 @@ namespace CommunicatorForLync2010.Tests
         private const int AllChannels = 255;
         private const string Peer = "sip:peer@example.com";
 
-        private static void SetPresence(Contact contact, ContactAvailability availability, int capabilities)
+        internal static void SetPresence(Contact contact, ContactAvailability availability, int capabilities)
         {
             contact.SetContactInformation(ContactInformationType.Capabilities, (ContactCapabilities)capabilities);
             contact.SetContactInformation(ContactInformationType.CurrentCalendarState, LyncCalendarState.InMeeting);
