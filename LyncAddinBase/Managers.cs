@@ -84,11 +84,6 @@ namespace LyncAddin
     {
     }
 
-    public class ContactCardHandler : Manager
-    {
-        public ContactCardHandler(IBootstrapper bootstrapper) : base(bootstrapper) { }
-    }
-
     public class CallHistoryManager : Manager
     {
         public CallHistoryManager(IBootstrapper bootstrapper) : base(bootstrapper) { }

@@ -20,6 +20,10 @@ namespace Framework
     {
         void Init(Window addinWin, Button contactButton);
         void CleanUp();
+        void ShowContactCallButton(Rect contactPos, Rect listPos, IContact contact);
+        void HideContactCallButton();
+        bool IsShowing { get; }
+        Rect CurrentPosition { get; }
     }
 
     /// <summary>

@@ -4,11 +4,12 @@ using System.Windows.Controls;
 namespace LyncAddin
 {
     /// <summary>
-    /// A small card showing a contact's name at a screen point. At most one card is open.
+    /// A small card showing a contact's name at a point of the add-in window. At most one card is
+    /// open.
     /// </summary>
     public class LyncContactCard : Window
     {
-        /// <summary>A point in screen pixels.</summary>
+        /// <summary>A point in device pixels.</summary>
         public struct Win32Point
         {
             public int X;
@@ -35,8 +36,8 @@ namespace LyncAddin
         }
 
         /// <summary>
-        /// Closes any open card and opens one for the contact at the point; shows nothing for a
-        /// null contact.
+        /// Closes any open card and opens one for the contact at the point, in device pixels relative
+        /// to the add-in window (Application.Current.MainWindow); shows nothing for a null contact.
         /// </summary>
         public static void ShowCard(Win32Point point, Framework.IContact contact)
         {
@@ -46,8 +47,10 @@ namespace LyncAddin
                 return;
             }
             LyncContactCard card = new LyncContactCard(contact.Name);
-            card.Left = point.X;
-            card.Top = point.Y;
+            Window window = Application.Current.MainWindow;
+            Point at = PresentationSource.FromVisual(window).CompositionTarget.TransformFromDevice.Transform(new Point(point.X, point.Y));
+            card.Left = window.Left + at.X;
+            card.Top = window.Top + at.Y;
             card.Closed += (sender, e) =>
             {
                 if (openCard == sender)

@@ -5,7 +5,7 @@ namespace LyncAddin
 {
     /// <summary>
     /// Shows and hides the add-in window and starts the telephony bar and the contact call button
-    /// in it. It keeps no WPF object (the window is Application.Current.MainWindow) and its WPF
+    /// in it, with the contact card handler that places that button. It keeps no WPF object (the window is Application.Current.MainWindow) and its WPF
     /// calls are in separate methods, so it loads and is constructed where WPF is absent.
     /// </summary>
     public class LyncUserOptionsPaneManager
@@ -87,6 +87,7 @@ namespace LyncAddin
             {
                 // Only a started bar is torn down: the decorators' Dispose needs InitBar to have run.
                 myBarStarted = false;
+                Bootstrapper.ContactCardHandler.Stop();
                 Bootstrapper.ContactButtonHandler.CleanUp();
                 Bootstrapper.CommunicatorBarDecorator.Dispose();
             }
@@ -108,6 +109,7 @@ namespace LyncAddin
             decorator.StartBar();
             decorator.UpdateOptionPane(myBootStrapper.ConfigurationDataManager.ActiveProviderType.Name);
             Bootstrapper.ContactButtonHandler.Init(pane, pane.ContactCallButton);
+            Bootstrapper.ContactCardHandler.Start();
 
             // The bar follows the window only once it is started; Hide stops this again.
             pane.SizeChanged -= PaneSizeChanged;

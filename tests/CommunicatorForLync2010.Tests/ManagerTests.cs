@@ -8,6 +8,7 @@ using Lync2010Addin;
 using LyncAddin;
 using Microsoft.Lync.Model;
 using Microsoft.Lync.Model.Conversation;
+using Microsoft.Lync.Model.Group;
 using Xunit;
 
 namespace CommunicatorForLync2010.Tests
@@ -139,6 +140,18 @@ namespace CommunicatorForLync2010.Tests
 
             ContactDictionary participants = conversationManager.Conversations.Single().Participants;
             Assert.Equal("sip:bob@example.org=Bob Jones, tel:+4940999=+4940999", String.Join(", ", participants.Select(p => p.Key + "=" + p.Value.Name)));
+        }
+
+        [Fact]
+        public void AContactListEntryIsTheNamedContactItsNameStartsWith()
+        {
+            Group team = client.ContactManager.AddGroup("Team");
+            team.Add(new Contact("sip:noname@example.com"));
+            team.Add(TestSetup.NewContact("sip:bob@example.com", "Bob Jones"));
+            ContactCardHandler handler = new ContactCardHandler(bootstrapper);
+
+            Assert.Equal(AddinURI.Create("sip:bob@example.com"), handler.GetContactOfEntry("Bob Jones - Available").SipUri);
+            Assert.Null(handler.GetContactOfEntry("Carol - Away"));
         }
 
         [Fact]
