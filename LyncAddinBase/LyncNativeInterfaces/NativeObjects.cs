@@ -57,11 +57,10 @@ namespace LyncAddin.LyncNativeInterfaces
         bool IsInCall();
     }
 
+    /// <summary>
+    /// The client's exception check, set by InitNativeAPI; no part of the add-in asks it anything.
+    /// </summary>
     public interface ILException
     {
-        /// <summary>
-        /// Whether the client answered that the asked item does not exist.
-        /// </summary>
-        bool IsItemNotFound(Exception e);
     }
 }

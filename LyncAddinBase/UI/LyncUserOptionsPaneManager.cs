@@ -5,8 +5,9 @@ namespace LyncAddin
 {
     /// <summary>
     /// Shows and hides the add-in window and starts the telephony bar and the contact call button
-    /// in it, with the contact card handler that places that button. It keeps no WPF object (the window is Application.Current.MainWindow) and its WPF
-    /// calls are in separate methods, so it loads and is constructed where WPF is absent.
+    /// in it, with the contact card handler that places that button. It keeps no WPF object (the
+    /// window is Application.Current.MainWindow) and its WPF calls are in separate methods, so it
+    /// loads and is constructed where WPF is absent.
     /// </summary>
     public class LyncUserOptionsPaneManager
     {
