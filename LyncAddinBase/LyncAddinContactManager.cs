@@ -55,8 +55,8 @@ namespace LyncAddin
         }
 
         /// <summary>
-        /// The contact with that address, made from the client's contact and kept; for a number the
-        /// client doesn't know, the contact built from the number; else null.
+        /// The contact with that address, made from the client's contact and kept; null when the
+        /// client doesn't know it.
         /// </summary>
         public IContact GetContact(AddinURI uri)
         {
@@ -68,7 +68,7 @@ namespace LyncAddin
             ILContact nativeContact = NativeAPI.GetNativeClient.GetContactByUri(uri.Uri);
             if (nativeContact == null)
             {
-                return uri.IsTel ? BuildContactFromTel((Tel)uri) : null;
+                return null;
             }
             contact = new LyncAddinContact(GetName(nativeContact), AddinURI.Create(nativeContact.Uri));
             contacts[uri] = contact;

@@ -101,7 +101,7 @@ namespace Lync2010Addin
         private static ChannelPresenceState GetChannelPresenceState(int availability)
         {
             // map Lync availability to PNS ChannelState  
-            if (availability >= 0 
+            if (availability > 0 
                 && availability < 5000)
             {
                 return ChannelPresenceState.Available;

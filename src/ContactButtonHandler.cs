@@ -138,7 +138,7 @@ namespace Lync2010Addin
                     // Assumes the contact entry is centred in the window, so the margin is half
                     // the spare width; for a 300 wide window and a 260 wide entry it is 20.
                     contactEntryRightMargin = (myWindow.ActualWidth - contactPos.Width / mx.M11) / 2;
-                    left = myWindow.ActualWidth - contactEntryRightMargin / mx.M11 - 32;
+                    left = myWindow.ActualWidth - contactEntryRightMargin - 32;
                     // The big icon is lifted 24 units from the entry's bottom edge.
                     top = contactPos.Bottom / mx.M22 - myWindow.Top - (myWindow as LyncUserOptionsPane).DraggingAreaHeight - 24;
                 }
@@ -166,8 +166,7 @@ namespace Lync2010Addin
             }
             if (myContactButton.Visibility == Visibility.Visible)
             {
-                Matrix mx = PresentationSource.FromVisual(myWindow).CompositionTarget.TransformToDevice;
-                double left = myWindow.ActualWidth - contactEntryRightMargin / mx.M11 - 32;
+                double left = myWindow.ActualWidth - contactEntryRightMargin - 32;
                 Canvas.SetLeft(myContactButton, left);
             }
         }

@@ -145,9 +145,9 @@ namespace Lync2010Addin
                     if (!AddinURI.IsNullOrEmpty(uri))
                     {
                         contact = myBootstrapper.ContactManager.GetContact(uri);
-                        // A tel URI whose lookup gave a SIP contact is replaced by a contact built
-                        // from the number; contact is used here before its null check.
-                        if (uri.IsTel && contact.SipUri.IsSip)
+                        // A tel URI whose lookup gave no contact or a SIP contact is replaced by a
+                        // contact built from the number.
+                        if (uri.IsTel && (contact == null || contact.SipUri.IsSip))
                             contact = myBootstrapper.ContactManager.BuildContactFromTel((Tel)uri);
                         if (contact != null)
                         {

@@ -26,7 +26,7 @@ namespace CommunicatorForLync2010.Tests
 
         [Theory]
         [InlineData(ContactAvailability.Invalid, UserPresenceState.InValid, ChannelPresenceState.Unknown)]
-        [InlineData(ContactAvailability.None, UserPresenceState.None, ChannelPresenceState.Available)]
+        [InlineData(ContactAvailability.None, UserPresenceState.None, ChannelPresenceState.Unknown)]
         [InlineData(ContactAvailability.Free, UserPresenceState.Free, ChannelPresenceState.Available)]
         [InlineData(ContactAvailability.FreeIdle, UserPresenceState.FreeIdle, ChannelPresenceState.Available)]
         [InlineData(ContactAvailability.Busy, UserPresenceState.Busy, ChannelPresenceState.Unavailable)]
