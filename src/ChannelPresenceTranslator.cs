@@ -50,8 +50,8 @@ namespace Lync2010Addin
 
             if (type.HasFlag(ContactCapabilities.VideoPeerToPeer) && type.HasFlag(ContactCapabilities.VideoPeerToMcu))
             {
-                ChannelPresence chatPc = GetChannelPresence(contact, GetChannelType(ContactCapabilities.VideoPeerToPeer));
-                retValue.Add(chatPc);
+                ChannelPresence videoPc = GetChannelPresence(contact, GetChannelType(ContactCapabilities.VideoPeerToPeer));
+                retValue.Add(videoPc);
             }
 
             return retValue;
@@ -102,41 +102,41 @@ namespace Lync2010Addin
         {
             // map Lync availability to PNS ChannelState  
             if (availability > 0 
-                && availability < 5000)
+                && availability < (int)ContactAvailability.FreeIdle)
             {
                 return ChannelPresenceState.Available;
             }
-            else if ( availability >= 5000 
-                    && availability < 6500)
+            else if ( availability >= (int)ContactAvailability.FreeIdle 
+                    && availability < (int)ContactAvailability.Busy)
             {
                 return ChannelPresenceState.Available;
             }
-            else if (availability >= 6500 
-                    && availability < 7500)
+            else if (availability >= (int)ContactAvailability.Busy 
+                    && availability < (int)ContactAvailability.BusyIdle)
             {
                 return ChannelPresenceState.Unavailable;
 			}
-			else if (availability >= 7500
-					&& availability < 9500)
+			else if (availability >= (int)ContactAvailability.BusyIdle
+					&& availability < (int)ContactAvailability.DoNotDisturb)
 			{
 				return ChannelPresenceState.Unavailable;
 			}
-			else if (availability >= 9500 
-					&& availability < 12500)
+			else if (availability >= (int)ContactAvailability.DoNotDisturb 
+					&& availability < (int)ContactAvailability.TemporarilyAway)
 			{
 				return ChannelPresenceState.Unavailable;
 			}
-			else if (availability >= 12500 
-					&& availability < 15500)
+			else if (availability >= (int)ContactAvailability.TemporarilyAway 
+					&& availability < (int)ContactAvailability.Away)
 			{
 				return ChannelPresenceState.Away;
             }
-            else if (availability >= 15500
-                    && availability < 18500)
+            else if (availability >= (int)ContactAvailability.Away
+                    && availability < (int)ContactAvailability.Offline)
             {
                 return ChannelPresenceState.Away;
             }
-            else if (availability >= 18500)
+            else if (availability >= (int)ContactAvailability.Offline)
             {
                 return ChannelPresenceState.Offline;
             }
