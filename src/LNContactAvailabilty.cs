@@ -1,4 +1,5 @@
 using LyncAddin.LyncNativeInterfaces;
+using Microsoft.Lync.Model;
 
 namespace Lync2010Addin
 {
@@ -12,12 +13,12 @@ namespace Lync2010Addin
 
         public int None
         {
-            get { return 0; }
+            get { return (int)ContactAvailability.None; }
         }
 
         public int Invalid
         {
-            get { return -1; }
+            get { return (int)ContactAvailability.Invalid; }
         }
 
         /// <summary>
@@ -26,42 +27,42 @@ namespace Lync2010Addin
         /// </summary>
         public int Free
         {
-            get { return 3500; }
+            get { return (int)ContactAvailability.Free; }
         }
 
         public int FreeIdle
         {
-            get { return 5000; }
+            get { return (int)ContactAvailability.FreeIdle; }
         }
 
         public int Busy
         {
-            get { return 6500; }
+            get { return (int)ContactAvailability.Busy; }
         }
 
         public int BusyIdle
         {
-            get { return 7500; }
+            get { return (int)ContactAvailability.BusyIdle; }
         }
 
         public int DoNotDisturb
         {
-            get { return 9500; }
+            get { return (int)ContactAvailability.DoNotDisturb; }
         }
 
         public int TemporarilyAway
         {
-            get { return 12500; }
+            get { return (int)ContactAvailability.TemporarilyAway; }
         }
 
         public int Away
         {
-            get { return 15500; }
+            get { return (int)ContactAvailability.Away; }
         }
 
         public int Offline
         {
-            get { return 18500; }
+            get { return (int)ContactAvailability.Offline; }
         }
 
         #endregion
