@@ -22,9 +22,9 @@ namespace Lync2010Addin
         public int CustomActivity { get {return (int)ContactInformationType.CustomActivity; } }
         public int IdleStartTime { get {return (int)ContactInformationType.IdleStartTime; } }
         public int DisplayName { get { return (int)ContactInformationType.DisplayName; } }
-        public int InstantMessageAddresses { get { return (int)ContactInformationType.InstantMessageAddresses; ; } }
+        public int InstantMessageAddresses { get { return (int)ContactInformationType.InstantMessageAddresses; } }
         public int PrimaryEmailAddress { get { return (int)ContactInformationType.PrimaryEmailAddress; } }
-        public int EmailAddresses { get { return (int)ContactInformationType.EmailAddresses; ; } }
+        public int EmailAddresses { get { return (int)ContactInformationType.EmailAddresses; } }
         public int Title { get { return (int)ContactInformationType.Title; } }
         public int Company { get { return (int)ContactInformationType.Company; } }
         public int Department { get { return (int)ContactInformationType.Department; } }
