@@ -6,7 +6,6 @@ using Framework;
 
 using Unity;
 using Unity.Lifetime;
-using Unity.Injection;
 using CommonServiceLocator;
 using Galdevia.UCA.Logger;
 
@@ -36,7 +35,7 @@ namespace Lync2010Addin
         {
             // Registered with a container-controlled lifetime, so the container hands out one
             // shared bootstrapper.
-            container.RegisterType<IBootstrapper, LyncBootstrapper>(new ContainerControlledLifetimeManager(), new InjectionMember[0]);           
+            container.RegisterType<IBootstrapper, LyncBootstrapper>(new ContainerControlledLifetimeManager());           
         }
 
         public override LyncAddin.LyncBootstrapper getBootstrapperInstance()

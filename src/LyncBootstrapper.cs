@@ -121,7 +121,7 @@ namespace Lync2010Addin
             presenceNotificationService = new UcaPresenceNotificationService(this);
 
             //Add-In does not start if the " Microsoft Fix it 50926" which adds CUIAutomation CLSID is not installed. 
-            if ((configurationDataManager.detectCUIAutomationCLSID() == false))
+            if (!configurationDataManager.detectCUIAutomationCLSID())
             {
                 //If CUIAutomation is not installed, popup will be shown and application will close
                 popupManager.ShowErrorMsg(Application.Current != null ? Application.Current.MainWindow : null, languageManager.GetDisplayText("String_InstallHotfixMS11-075"));
@@ -211,9 +211,7 @@ namespace Lync2010Addin
         /// <returns>LyncBootstrapper</returns>
         public override LyncAddin.LyncBootstrapper getNewInstance()
         {
-            LyncBootstrapper newLyncBootstrapper = new LyncBootstrapper();
-            
-            return newLyncBootstrapper;
+            return new LyncBootstrapper();
         }
 
         /// <summary>
@@ -238,9 +236,9 @@ namespace Lync2010Addin
         {
             // The presence service is only enabled when the base enable succeeds; its own failure
             // is logged and does not change the returned result.
-            bool mBase = base.EnableMe(shutdownCancelled);
+            bool enabled = base.EnableMe(shutdownCancelled);
 
-            if (mBase == true)
+            if (enabled)
             {
                 if (!this.presenceNotificationService.Enable())
                 {
@@ -250,7 +248,7 @@ namespace Lync2010Addin
             }
 
 
-            return mBase;
+            return enabled;
         }
 
         /// <summary>
