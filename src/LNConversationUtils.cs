@@ -62,7 +62,7 @@ namespace Lync2010Addin
         {
            if(cm != null)
            {
-               ConversationManager conversations = (ConversationManager)(cm);
+               ConversationManager conversations = (ConversationManager)cm;
                conversations.ConversationAdded += new EventHandler<ConversationManagerEventArgs>(ConversationAdded);
                conversations.ConversationRemoved += new EventHandler<ConversationManagerEventArgs>(ConversationRemoved);
            }
@@ -72,7 +72,7 @@ namespace Lync2010Addin
         {
             if (cm != null)
             {
-                ConversationManager conversations = (ConversationManager)(cm);
+                ConversationManager conversations = (ConversationManager)cm;
                 // Removal works with a new delegate because delegates to the same method on the
                 // same instance compare equal.
                 conversations.ConversationAdded -= new EventHandler<ConversationManagerEventArgs>(ConversationAdded);
@@ -89,7 +89,7 @@ namespace Lync2010Addin
                 {
                     OnConversationAdded(e);
                 }),
-                DispatcherPriority.Send, new object[] { });
+                DispatcherPriority.Send);
            
         }
 
@@ -198,7 +198,7 @@ namespace Lync2010Addin
             get { 
                 IList<ILConversation> conversations = new List<ILConversation>();
                 // Returns an empty list when no client is available.
-                LyncClient client = (LyncClient) LyncClient.GetClient();
+                LyncClient client = LyncClient.GetClient();
                 if(client != null)
                 {
                     foreach(Microsoft.Lync.Model.Conversation.Conversation c in client.ConversationManager.Conversations)

@@ -164,8 +164,7 @@ namespace Lync2010Addin
         {
             get
             {
-                ClientState clientState = GetClient().State;
-                return clientState == ClientState.SignedIn;
+                return GetClient().State == ClientState.SignedIn;
             }
         }
 
@@ -315,11 +314,9 @@ namespace Lync2010Addin
             // the assignment throws.
             if (con != null)
             {
-                ((con as LyncAddinConversation)).NativeConversationWindow = new LNConversationWindow(newConversationWindow);
-                ((con as LyncAddinConversation)).NativeConversation = new LNConversation(newConversationWindow.Conversation);
+                (con as LyncAddinConversation).NativeConversationWindow = new LNConversationWindow(newConversationWindow);
+                (con as LyncAddinConversation).NativeConversation = new LNConversation(newConversationWindow.Conversation);
             }
-
-            return;
         }
 
         public ILContact GetContactByUri(String uri)
@@ -327,8 +324,7 @@ namespace Lync2010Addin
             try
             {
                 // Any lookup failure is logged and returns null instead of throwing.
-                LNContact lnContact = new LNContact(GetClient().ContactManager.GetContactByUri(uri));
-                return lnContact;
+                return new LNContact(GetClient().ContactManager.GetContactByUri(uri));
             }
             catch (OutOfMemoryException)
             {
