@@ -49,8 +49,8 @@ namespace Lync2010Addin
             itHandler.IsCallingText = myLanguageManager.GetDisplayText("String_IsCalling");
             // Removes digits, '+' and '-' from the name; an empty result means the name was only a
             // number, e.g. "+49-123" gives "", so the passed contactName is preferred.
-            string converetContactNamefromIP = Regex.Replace(contact.Name, @"[\d+-]", string.Empty);
-            if (string.IsNullOrEmpty(converetContactNamefromIP))
+            string contactNameWithoutDigits = Regex.Replace(contact.Name, @"[\d+-]", string.Empty);
+            if (string.IsNullOrEmpty(contactNameWithoutDigits))
             {
                 if (!string.IsNullOrEmpty(contactName))
                 {
@@ -79,14 +79,11 @@ namespace Lync2010Addin
                     StringBuilder sbBuilder = new StringBuilder(myLanguageManager.GetDisplayText("String_IncomingText"));
                     sbBuilder.Append(" " + contactName);
                     sbBuilder.Append("\n");
-                    string myTelecommuterNameNumberString = myConfigurationDataManager.TelecommuterNameNumberString;
-                    // The configured telecommuter string read above is replaced by the localized
-                    // not-possible-to-answer text, which is what gets shown.
-                    myTelecommuterNameNumberString = myLanguageManager.GetDisplayText("String_NotPossibleToAnswer");
-                    if (!string.IsNullOrEmpty(myTelecommuterNameNumberString))
+                    string notPossibleToAnswerText = myLanguageManager.GetDisplayText("String_NotPossibleToAnswer");
+                    if (!string.IsNullOrEmpty(notPossibleToAnswerText))
                     {
                         sbBuilder.Append(" (");
-                        sbBuilder.Append(myTelecommuterNameNumberString);
+                        sbBuilder.Append(notPossibleToAnswerText);
                         sbBuilder.Append(")");
                     }
                     itHandler.IsCallingText = sbBuilder.ToString();
@@ -114,9 +111,8 @@ namespace Lync2010Addin
                             string[] splitString = myNameNumberString.Split(new char[] { ':' });
                             if (splitString[1].Trim().Equals(myTelecommuterNameNumberString))
                             {
-                                string myPrepopulatedNumber = myConfigurationDataManager.PrepopulatedNumbers[i].ToString();
                                 sbBuilder.Append("(");
-                                sbBuilder.Append(myPrepopulatedNumber);
+                                sbBuilder.Append(myNameNumberString);
                                 sbBuilder.Append(")");
                             }
                         }
