@@ -130,7 +130,7 @@ namespace Lync2010Addin
             if (!myOptionSettingsPane.IsLoaded)
                 return;
 
-            if (myBootStrapper.ConfigurationDataManager.IsBrandingEnabled() == true)
+            if (myBootStrapper.ConfigurationDataManager.IsBrandingEnabled())
             {
                 Canvas.SetRight(galdeviaLogo, 28);
                 Canvas.SetBottom(galdeviaLogo, 14);

@@ -68,7 +68,7 @@ namespace Lync2010Addin
             // A new wrapper is made per event, so IsSelf and later checks must compare by identity
             // rather than by wrapper reference.
             ILContact myContact = new LNContact((Contact)source);
-            if ((e.ChangedContactInformation.Contains(ContactInformationType.Availability)))
+            if (e.ChangedContactInformation.Contains(ContactInformationType.Availability))
             {
                 if (((LyncAddinContactManager)myBootstrapper.ContactManager).IsSelf(myContact))
                 {
